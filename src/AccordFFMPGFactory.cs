@@ -9,7 +9,7 @@ namespace PluginAviCapture
     /// <summary>
     /// Offers one codec per supported FFmpeg codec, named "ffmpeg | " plus the codec name.
     /// </summary>
-    public class AccordFFMPGFactory
+    public class AccordFFMPGFactory : IAviWriterFactory
     {
         public AccordFFMPGFactory()
         {

@@ -16,6 +16,7 @@ namespace PluginAviCapture
         private PluginInterface.IMenuButton _cmdFilename;
         private PluginInterface.IMenuLabel _lblFilename;
         private PluginInterface.IMenuLabel _lblCodecName;
+        private PluginInterface.IMenuButton _cmdRecordingSettings;
         #endregion
 
         private volatile bool _isRunning = false;
@@ -576,6 +577,10 @@ namespace PluginAviCapture
                 _cmdFilename = Context.AddMenuButton(MENU.Tab, MENU.Codec, "Filename");
                 _cmdFilename.Image = new System.Drawing.Bitmap(GetType(), "images.filename.png");
                 _cmdFilename.Click += _cmdFilename_Click;
+
+                _cmdRecordingSettings = Context.AddMenuButton(MENU.Tab, MENU.Dialog, "Recording settings");
+                _cmdRecordingSettings.Image = new System.Drawing.Bitmap(GetType(), "images.Settings.png");
+                _cmdRecordingSettings.Click += _cmdRecordingSettings_Click;
                 
                 // new info controls
                 _lblFilename = Context.AddMenuLabel(MENU.Tab, MENU.Info, "lblFilename");

@@ -224,7 +224,7 @@ namespace PluginInterface
             ToolStrip strip;
             if (!Tabs.TryGetValue(tab, out strip))
             {
-                strip = new ToolStrip { Name = tab };
+                strip = new ToolStrip { Name = tab, LayoutStyle = ToolStripLayoutStyle.Flow };
                 strip.Items.Add(new ToolStripLabel(tab) { Font = new Font(SystemFonts.DefaultFont, FontStyle.Bold) });
                 Tabs[tab] = strip;
                 MainForm.Controls.Add(strip);
