@@ -106,20 +106,15 @@ namespace PluginAviCapture
 
         public AccordFFMPGVideoWriter(string path, AccordFFMPGAviCodec codec, int width, int height, float fps)
         {
-            var bitrateFuncs = new Dictionary<VideoCodec, Func<int, int, float, float, int>>
+            // One bitrate formula serves every codec the factory offers.
+            Func<int, int, float, float, int> bitrateFunc = (w, h, framerate, quality) =>
             {
-                { (VideoCodec)11, (w, h, framerate, quality) =>
-                    {
-                        // <see cref="https://stackoverflow.com/questions/23508170/calculate-desired-bitrate-of-an-mp4-video"
-                        float factor = Math.Max(0.1f, Math.Min(1.0f, 0.1f + quality / 110.0f));
-                        return (int)((w * h / 3) * factor * framerate);
-                    }
-                }
+                // <see cref="https://stackoverflow.com/questions/23508170/calculate-desired-bitrate-of-an-mp4-video"
+                float factor = Math.Max(0.1f, Math.Min(1.0f, 0.1f + quality / 110.0f));
+                return (int)((w * h / 3) * factor * framerate);
             };
 
-            // Only codec 11 has a bitrate formula; any other codec throws KeyNotFoundException
-            // here.
-            int bitrate = bitrateFuncs[codec.Settings.InternalCodec].Invoke(width, height, fps, codec.Settings.Quality);
+            int bitrate = bitrateFunc.Invoke(width, height, fps, codec.Settings.Quality);
             Console.WriteLine($"Bitrate: {bitrate}");
             _writer = new VideoFileWriter();
             _writer.Open(path, width, height, Accord.Math.Rational.FromDouble(fps), codec.Settings.InternalCodec, bitrate);

@@ -85,14 +85,18 @@ namespace PluginAviCapture
         {
             try
             {
-                while (_running)
+                bool running = true;
+                while (running)
                 {
                     _waitHandle.Wait();
-                    // Reset after waking handles one frame per wake-up; frames queued faster than
-                    // that wait in the queue until later signals.
                     _waitHandle.Reset();
+                    // Read before draining: every frame queued before Stop cleared the flag is
+                    // written by the drain below, so Stop leaves none behind.
+                    running = _running;
 
-                    TrySaveFrame();
+                    while (TrySaveFrame())
+                    {
+                    }
                 }
 
             }
@@ -103,9 +107,8 @@ namespace PluginAviCapture
             finally
             {
                 Bitmap bmp = null;
-                // Only one queued bitmap is taken here; any others still in the queue are not
-                // disposed on exit.
-                if (_images.TryDequeue(out bmp))
+                // Bitmaps left in the queue when the writer failed are disposed on exit.
+                while (_images.TryDequeue(out bmp))
                 {
                     bmp.Dispose();
                 }

@@ -177,11 +177,13 @@ namespace PluginAviCapture
             if (Context.Device != null && Context.Device.DeviceValid)
             {
                 RibbonUiEnabled = true;
-                // Handlers are attached on every valid device change and never detached here, so
-                // repeated changes on the same device object add them again.
+                // Remove before adding so opening the same device again does not attach the
+                // frame and property handlers twice.
+                Context.Device.PropertyBeforeChange -= Device_PropertyBeforeChange;
                 Context.Device.PropertyBeforeChange += Device_PropertyBeforeChange;
                 Context.Device.LiveStarted += (s, ee) => { RibbonUiEnabled = true; };
                 Context.Device.DeviceLost += (s, ee) => { StopAvi(); RibbonUiEnabled = false; };
+                Context.Device.ImageReady -= Device_ImageReady;
                 Context.Device.ImageReady += Device_ImageReady;
                 UpdateCodecList();
             }

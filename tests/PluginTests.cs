@@ -101,12 +101,15 @@ namespace PluginAviCapture.Tests
             }
         }
 
-        [Fact]
-        public void Record_FfmpegH264_WritesEveryFrame()
+        [Theory]
+        [InlineData("ffmpeg | WMV1")]
+        [InlineData("ffmpeg | WMV2")]
+        [InlineData("ffmpeg | H264")]
+        public void Record_FfmpegCodec_WritesEveryFrame(string codec)
         {
             using (var host = new Host())
             {
-                host.SelectCodec("ffmpeg | H264");
+                host.SelectCodec(codec);
                 host.Click("Start");
                 host.Frames(5);
                 host.Click("Stop");
@@ -140,6 +143,36 @@ namespace PluginAviCapture.Tests
                     }
                     Assert.Equal(reader.BaseStream.Length, reader.BaseStream.Position);
                 }
+            }
+        }
+
+        [Fact]
+        public void Record_AfterSameDeviceOpenedTwice_WritesEachFrameOnce()
+        {
+            using (var host = new Host())
+            {
+                host.Context.OpenDevice(host.Camera);
+                host.SelectCodec("mpeg4");
+                host.Click("Start");
+                host.Frames(3);
+                host.Click("Stop");
+                Assert.Equal(3, Host.CountFrames(Host.Video));
+            }
+        }
+
+        [Fact]
+        public void Record_BurstJustBeforeStop_IsAllWritten()
+        {
+            using (var host = new Host())
+            {
+                host.SelectCodec("ffmpeg | H264");
+                host.Click("Start");
+                for (int i = 0; i < 8; i++)
+                {
+                    host.Camera.SendFrame();
+                }
+                host.Click("Stop");
+                Assert.Equal(8, Host.CountFrames(Host.Video));
             }
         }
 
