@@ -86,33 +86,22 @@ namespace PluginAviCapture.Tests
             }
         }
 
-        [Fact]
-        public void Record_StandInCodec_WritesEveryFrame()
-        {
-            using (var host = new Host())
-            {
-                host.SelectCodec("mpeg4");
-                host.Click("Start");
-                Assert.False(host.Item("Start").Enabled);
-                host.Frames(5);
-                host.Click("Stop");
-                Assert.True(host.Item("Start").Enabled);
-                Assert.Equal(5, Host.CountFrames(Host.Video));
-            }
-        }
-
         [Theory]
         [InlineData("ffmpeg | WMV1")]
         [InlineData("ffmpeg | WMV2")]
         [InlineData("ffmpeg | H264")]
-        public void Record_FfmpegCodec_WritesEveryFrame(string codec)
+        [InlineData("mjpeg")]
+        [InlineData("mpeg4")]
+        public void Record_Codec_WritesEveryFrame(string codec)
         {
             using (var host = new Host())
             {
                 host.SelectCodec(codec);
                 host.Click("Start");
+                Assert.False(host.Item("Start").Enabled);
                 host.Frames(5);
                 host.Click("Stop");
+                Assert.True(host.Item("Start").Enabled);
                 Assert.Equal(5, Host.CountFrames(Host.Video));
             }
         }
