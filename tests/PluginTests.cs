@@ -74,7 +74,6 @@ namespace PluginAviCapture.Tests
         {
             using (var host = new Host())
             {
-                host.SelectCodec("ffmpeg | H264");
                 var codec = (AccordFFMPGAviCodec)host.Plugin.SetCodec("ffmpeg | H264");
                 codec.Settings.Quality = 70;
                 host.Plugin.SaveCodec();
