@@ -81,8 +81,15 @@ namespace PluginAviCapture
                         if (_currentCodec is QickAndDirtyRawCodec)
                         {
                             TIS.Helper.InStackProfiler.StartSection("AviPlugin - SaveUncompressedFrame");
-                            _aviFile.AddFrame(e.ImageDescriptor);
-                            TIS.Helper.InStackProfiler.EndSection();
+                            try
+                            {
+                                // Read once: Stop on the UI thread may null the field meanwhile.
+                                _aviFile?.AddFrame(e.ImageDescriptor);
+                            }
+                            finally
+                            {
+                                TIS.Helper.InStackProfiler.EndSection();
+                            }
                         }
                         else
                         {
@@ -170,6 +177,15 @@ namespace PluginAviCapture
                 System.Windows.Forms.MessageBox.Show(Context.MainForm, Localization.Strings_CaptureIsRunning, "IC Measure");
                 StopAvi();
             }
+            // The handlers leave the device being replaced, so it can no longer record into, stop
+            // or disable the tab of the next device.
+            if (Context.Device != null)
+            {
+                Context.Device.PropertyBeforeChange -= Device_PropertyBeforeChange;
+                Context.Device.LiveStarted -= Device_LiveStarted;
+                Context.Device.DeviceLost -= Device_DeviceLost;
+                Context.Device.ImageReady -= Device_ImageReady;
+            }
         }
 
         void Context_DeviceChanged(object sender, EventArgs e)
@@ -178,11 +194,13 @@ namespace PluginAviCapture
             {
                 RibbonUiEnabled = true;
                 // Remove before adding so opening the same device again does not attach the
-                // frame and property handlers twice.
+                // handlers twice.
                 Context.Device.PropertyBeforeChange -= Device_PropertyBeforeChange;
                 Context.Device.PropertyBeforeChange += Device_PropertyBeforeChange;
-                Context.Device.LiveStarted += (s, ee) => { RibbonUiEnabled = true; };
-                Context.Device.DeviceLost += (s, ee) => { StopAvi(); RibbonUiEnabled = false; };
+                Context.Device.LiveStarted -= Device_LiveStarted;
+                Context.Device.LiveStarted += Device_LiveStarted;
+                Context.Device.DeviceLost -= Device_DeviceLost;
+                Context.Device.DeviceLost += Device_DeviceLost;
                 Context.Device.ImageReady -= Device_ImageReady;
                 Context.Device.ImageReady += Device_ImageReady;
                 UpdateCodecList();
@@ -191,6 +209,17 @@ namespace PluginAviCapture
             {
                 RibbonUiEnabled = false;
             }
+        }
+
+        void Device_LiveStarted(object sender, EventArgs e)
+        {
+            RibbonUiEnabled = true;
+        }
+
+        void Device_DeviceLost(object sender, EventArgs e)
+        {
+            StopAvi();
+            RibbonUiEnabled = false;
         }
 
         private void UpdateCodecList()
@@ -223,6 +252,12 @@ namespace PluginAviCapture
                 if (last != null && _lstCodecs.Items.Contains(last))
                 {
                     _lstCodecs.SelectedItem = last;
+                }
+                else if (_lstCodecs.Items.Count > 0)
+                {
+                    // The old codec is gone from the list: the first one becomes current, as at
+                    // load.
+                    _lstCodecs.SelectedIndex = 0;
                 }
 
                 // Remove before adding so the handler is attached exactly once however often the
@@ -515,19 +550,21 @@ namespace PluginAviCapture
         /// <returns>The result of the file selection dialog.</returns>
         public System.Windows.Forms.DialogResult OnSelectFilename(ref string filename)
         {
-            var dlg = new System.Windows.Forms.SaveFileDialog();
-            dlg.DefaultExt = "avi";
-            dlg.Filter = "AVI (*.avi)|*.avi";
-            dlg.AddExtension = true;
-            dlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            dlg.RestoreDirectory = true;
-            dlg.Title = Localization.Strings_SelectFile;
-            var result = dlg.ShowDialog();
-            if (result == System.Windows.Forms.DialogResult.OK)
+            using (var dlg = new System.Windows.Forms.SaveFileDialog())
             {
-                filename = dlg.FileName;
+                dlg.DefaultExt = "avi";
+                dlg.Filter = "AVI (*.avi)|*.avi";
+                dlg.AddExtension = true;
+                dlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+                dlg.RestoreDirectory = true;
+                dlg.Title = Localization.Strings_SelectFile;
+                var result = dlg.ShowDialog();
+                if (result == System.Windows.Forms.DialogResult.OK)
+                {
+                    filename = dlg.FileName;
+                }
+                return result;
             }
-            return result;
         }
 
         // must not throw

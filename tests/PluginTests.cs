@@ -38,6 +38,9 @@ namespace PluginAviCapture.Tests
                 var list = (ToolStripComboBox)host.Item("Codec");
                 var all = new[] { "ffmpeg | WMV1", "ffmpeg | WMV2", "ffmpeg | H264", "mjpeg", "mpeg4", "Uncompressed" };
                 Assert.Equal(all, list.Items.Cast<string>());
+                host.SelectCodec("Uncompressed");
+                host.Context.OpenDevice(new VideoCaptureDevice(DeviceClass.TFG3, "Y16 (64x48)"));
+                Assert.Equal("Codec:\nffmpeg | WMV1", host.Item("lblCodecName").Text);
                 host.SelectCodec("mpeg4");
                 foreach (var device in new[]
                 {
@@ -186,6 +189,11 @@ namespace PluginAviCapture.Tests
         {
             using (var host = new Host())
             {
+                var old = new VideoCaptureDevice(DeviceClass.Progressive, "Y16 (64x48)");
+                host.Context.OpenDevice(old);
+                host.Context.OpenDevice(host.Camera);
+                old.Lose();
+                Assert.True(host.Tab.Enabled);
                 host.SelectCodec("mpeg4");
                 host.Click("Start");
                 host.Frames(3);
