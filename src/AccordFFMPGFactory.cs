@@ -84,13 +84,15 @@ namespace PluginAviCapture
         {
             // Quality is stored as the dialog changes it, so it stays changed even when the dialog
             // is cancelled.
-            QualityDlg dlg = new QualityDlg(this.Settings.Quality);
-            dlg.QualityChanged += (object s, EventArgs e) => 
+            using (QualityDlg dlg = new QualityDlg(this.Settings.Quality))
             {
-                this.Settings.Quality = dlg.Value;
-            };
-            dlg.ShowDialog();
-            return dlg.DialogResult == System.Windows.Forms.DialogResult.OK;
+                dlg.QualityChanged += (object s, EventArgs e) => 
+                {
+                    this.Settings.Quality = dlg.Value;
+                };
+                dlg.ShowDialog();
+                return dlg.DialogResult == System.Windows.Forms.DialogResult.OK;
+            }
         }
 
         public override string ToString()
@@ -154,6 +156,11 @@ namespace PluginAviCapture
 
         public void Close()
         {
+            if (tmpBmp != null)
+            {
+                tmpBmp.Dispose();
+                tmpBmp = null;
+            }
             _writer.Close();
         }
 
