@@ -262,8 +262,8 @@ namespace PluginAviCapture
 
                 // Remove before adding so the handler is attached exactly once however often the
                 // list is rebuilt.
-                _lstCodecs.SelectedIndexChanged -= c_SelectedIndexChanged;
-                _lstCodecs.SelectedIndexChanged += c_SelectedIndexChanged;
+                _lstCodecs.SelectedIndexChanged -= _lstCodecs_SelectedIndexChanged;
+                _lstCodecs.SelectedIndexChanged += _lstCodecs_SelectedIndexChanged;
             }
             catch
             {
@@ -285,7 +285,7 @@ namespace PluginAviCapture
             StartAvi();
         }
 
-        private void c_SelectedIndexChanged(object sender, EventArgs e)
+        private void _lstCodecs_SelectedIndexChanged(object sender, EventArgs e)
         {
             SetCodec(_lstCodecs.SelectedItem.ToString());
         }
@@ -639,7 +639,7 @@ namespace PluginAviCapture
                 }
 
                 _lstCodecs.Items.AddRange(AviWriterService.AvailableCodecs.ToArray());
-                _lstCodecs.SelectedIndexChanged += c_SelectedIndexChanged;
+                _lstCodecs.SelectedIndexChanged += _lstCodecs_SelectedIndexChanged;
                 if (_lstCodecs.Items.Count > 0)
                 {
                     _lstCodecs.SelectedIndex = 0;
