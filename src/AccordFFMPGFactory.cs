@@ -41,7 +41,7 @@ namespace PluginAviCapture
             return new AccordFFMPGVideoWriter(filename, (AccordFFMPGAviCodec)codec, w, h, fps);
         }
 
-        static VideoCodec[] _suportedCodecs = { (VideoCodec)1, (VideoCodec)2, (VideoCodec)11 };
+        static VideoCodec[] _suportedCodecs = { VideoCodec.WMV1, VideoCodec.WMV2, VideoCodec.H264 };
       
     }
 
