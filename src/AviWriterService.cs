@@ -11,7 +11,6 @@ namespace PluginAviCapture
 
         static AviWriterService()
         {
-            dict = new Dictionary<string, IAviWriterFactory>();
             // Every class in the loaded assemblies implementing IAviWriterFactory is made through
             // its parameterless constructor, and each codec name maps to its factory; a name seen
             // twice makes this throw.

@@ -19,7 +19,7 @@ namespace PluginAviCapture
             // AviWriterService keys its table by codec name, and a duplicate name would make its
             // dictionary build throw.
             var distinct = l.DistinctBy(i => i.Name).ToList();
-            Codecs.AddRange(distinct.ToArray());
+            Codecs.AddRange(distinct);
         }
 
         public List<IAviCodec> Codecs { get; private set; }

@@ -482,10 +482,8 @@ namespace PluginAviCapture
             {
                 var width = Context.Device.VideoFormatCurrrent.Width;
                 var height = Context.Device.VideoFormatCurrrent.Height;
-                // This result is not used; the rate actually used is parsed with the invariant
-                // culture after turning a comma into a dot, so "29,97" and "29.97" both give
-                // 29.97.
-                var deviceFrameRate = Convert.ToSingle(Context.Device.Framerate);
+                // Parsed with the invariant culture after turning a comma into a dot, so "29,97"
+                // and "29.97" both give 29.97.
                 float framerate = float.Parse(Context.Device.Framerate.Replace(",","."), 
                     System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
                 // Releases any writer left from an earlier run before a new file is created.

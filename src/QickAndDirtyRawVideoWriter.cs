@@ -77,8 +77,7 @@ namespace PluginAviCapture
 
         Header CreateHeader(ImageSource.VideoCaptureDevice device)
         {
-            Header h;
-            h = new Header();
+            Header h = new Header();
             h.Guid = Guid.Parse("{809d6b26-65d2-4048-ad50-dc67c08cce30}"); // QickAndDirtyRawVideoWriter
 
             h.Width = device.VideoFormatCurrrent.Width;
@@ -132,9 +131,6 @@ namespace PluginAviCapture
                         TIS.Helper.InStackProfiler.EndSection();
 
                         TIS.Helper.InStackProfiler.StartSection("SaveToFile");
-
-                         
-                        byte[] test = System.BitConverter.GetBytes(_frameCount);
 
                         ChunkType currentType = ChunkType.Frame;
                         _stream.WriteByte((byte)currentType);
